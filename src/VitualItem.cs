@@ -1,0 +1,12 @@
+/*
+ * A plain data holder for a purchasable item's title, icon and price.
+ */
+using PlaySpace;
+using UnityEngine;
+public class VitualItem {
+    public string title;
+
+    public string icon;
+
+    public int price;
+}
