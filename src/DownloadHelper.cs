@@ -12,7 +12,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using PlaySpace;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;

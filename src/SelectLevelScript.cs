@@ -101,7 +101,7 @@ public class SelectLevelScript : MonoBehaviour {
                 this._skeltone1.color = MyListItem.grayColor;
                 this._skeltone2.color = MyListItem.grayColor;
                 this._skeltone3.color = MyListItem.grayColor;
-                this.selectLevelDialogText.text = "برای باز شدن »متوسط« به سه ستاره نیاز دارید.\nبرای باز شدن »سخت« به یک کاپ نیاز داردید.";
+                this.selectLevelDialogText.text = "برای باز شدن »سخت« به یک کاپ نیاز داردید.";
             }
             if (_selectedMusicItemWrapper.isMeduimAvailable()) {
                 this.mediumLock.gameObject.SetActive(false);
@@ -134,7 +134,7 @@ public class SelectLevelScript : MonoBehaviour {
                 this._cup1.color = MyListItem.grayColor;
                 this._cup2.color = MyListItem.grayColor;
                 this._cup3.color = MyListItem.grayColor;
-                this.selectLevelDialogText.text = "برای باز شدن »سخت« به یک کاپ نیاز داردید.";
+                this.selectLevelDialogText.text = "برای باز شدن »متوسط« به سه ستاره نیاز دارید.\nبرای باز شدن »سخت« به یک کاپ نیاز داردید.";
             }
             yourBest.text = DBUtils.getMusicBest(_selectedMusicItemWrapper.id, _selectedMusicItemWrapper.msl).ToString();
             showPrimaryBtn();

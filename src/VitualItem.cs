@@ -1,7 +1,6 @@
 /*
  * A plain data holder for a purchasable item's title, icon and price.
  */
-using PlaySpace;
 using UnityEngine;
 public class VitualItem {
     public string title;
