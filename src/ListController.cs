@@ -259,7 +259,7 @@ public class ListController : MonoBehaviour {
         audioSource.PlayOneShot(clip);
 
         if (this.onSampleAudioPlayStateChanged != null) {
-            this.onSampleAudioPlayStateChanged(this.currentPlayingSampleMusicItem);
+            this.onSampleAudioPlayStateChanged(musicItemWrapper);
         }
 
     }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,7 @@ namespace RhythmGame.Tests
         public const string ServerAddress = "http://127.0.0.1:18765";
         static LevelServer levels;
         static string returningPlayer;
+        static System.Collections.Generic.Dictionary<FieldInfo, object> firstValues;
         public static StringWriter Output;
 
         public static void ServerUp(bool up)
@@ -56,8 +58,31 @@ namespace RhythmGame.Tests
         /// <summary>Launches again on the same data folder (the game quit and started anew).</summary>
         public static void Relaunch() => Launch(Engine.DataPath);
 
+        /// <summary>
+        /// A launch is a new process: the game's static fields go back to the values they had at the
+        /// first launch (read once, before any scene ran).
+        /// </summary>
+        static void ResetStatics()
+        {
+            if (firstValues == null)
+            {
+                firstValues = typeof(CameraScript).Assembly.GetTypes()
+                    .Where(t => t.Namespace == null && !t.IsGenericTypeDefinition)
+                    .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    .Where(f => !f.IsLiteral)
+                    .ToDictionary(f => f, f => f.GetValue(null));
+            }
+            foreach (var first in firstValues)
+            {
+                // A read-only collection (such as the event listeners) is emptied instead.
+                if (!first.Key.IsInitOnly) first.Key.SetValue(null, first.Value);
+                else if (first.Value is System.Collections.IDictionary dictionary) dictionary.Clear();
+            }
+        }
+
         static void Launch(string dataDir)
         {
+            ResetStatics();
             GameStart.Scenes.Register();
             ServerUp(true);
             Engine.ServerAddress = ServerAddress;
