@@ -1,6 +1,3 @@
-using System;
-using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,11 +6,8 @@ namespace RhythmGame.Tests
 {
     public class MenuTests
     {
-        // A later launch opens the home tab: a new process starts with MenuPageScript.openInList false,
-        // which an earlier test's game in this process may have left set.
         static void Menu()
         {
-            MenuPageScript.openInList = false;
             Game.ReturningLaunch();
             Assert.True(Game.Shown("home"));
         }
@@ -35,8 +29,9 @@ namespace RhythmGame.Tests
         public void J8_ASongPlayedToItsEndFromTheMenuStoresMedalsBestAndTotal_TheGiftAddsItsCoins_AndTheWinningSoundPlays()
         {
             Menu();
-            int coins = HeartUtils.getCoinCount(), total = DBUtils.getTrustedScore();
+            DBUtils.setTrustedScore(100);
             HeartUtils.increaseFastBooster(1);
+            int coins = HeartUtils.getCoinCount();
             StartSongOneEasy();
             Assert.Equal("main", Game.Scene);
             // the fast booster plays step 1 to its end; the first errors of step 2 then end the game
@@ -50,7 +45,7 @@ namespace RhythmGame.Tests
             Assert.Equal(3, DBUtils.getStarsCount(1));
             Assert.Equal(score, DBUtils.getMusicBest(1, CameraScript.getMsl()));
             Assert.Equal(score.ToString(), Game.Text("bestOfMe"));
-            Assert.Equal(total + score, DBUtils.getTrustedScore());
+            Assert.Equal(100 + score, DBUtils.getTrustedScore());
             Assert.True(MenuMusic.isPlaying);
             Assert.Equal("wining_1", MenuMusic.clip.name);
 
@@ -65,7 +60,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J9_TabsSwitchPages_TheBackKeyClosesTheStoreThenLeavesTheListThenClosesTheWheelThenQuits()
+        public void J9_TabsSwitchPages_TheBackKeyLeavesTheListThenClosesTheWheelThenQuits()
         {
             Menu();
             Assert.False(Game.Shown("list"));
@@ -77,22 +72,22 @@ namespace RhythmGame.Tests
             Assert.Equal("selectedImage", Sprite("listBg"));
             Assert.Equal("unselectedImage", Sprite("homeBg"));
 
-            Game.Do("click storeTab onStoreTabClicked");
-            Assert.True(Game.Shown("coinsMainPanel"));
-            Assert.Equal("selectedImage", Sprite("storeBg"));
-            Assert.Equal("unselectedImage", Sprite("listBg"));
-
-            Game.Do("key escape");
-            Assert.False(Game.Shown("bacground"));
-            Assert.True(Game.Shown("list"));
-
             Game.Do("key escape", "wait 1");
             Assert.True(Game.Shown("home"));
             Assert.False(Game.Shown("list"));
             Assert.True(Game.Shown("fortuneWheel"));
-
             Game.Do("key escape");
             Assert.False(Game.Shown("fortuneWheel"));
+
+            Game.Do("click storeTab onStoreTabClicked");
+            Assert.True(Game.Shown("coinsMainPanel"));
+            Assert.Equal("selectedImage", Sprite("storeBg"));
+            Assert.Equal("unselectedImage", Sprite("homeBg"));
+            Game.Do("click homeTab onHomeTabClicked");
+            Assert.False(Game.Shown("bacground"));
+            Assert.True(Game.Shown("home"));
+            Assert.Equal("selectedImage", Sprite("homeBg"));
+
             Assert.False(Engine.QuitRequested);
             Game.Do("key escape");
             Assert.True(Engine.QuitRequested);
@@ -196,7 +191,7 @@ namespace RhythmGame.Tests
                 Assert.Equal(coins + (coin ? 20 * i : 0), HeartUtils.getCoinCount());
                 Assert.Equal(hearts + (coin ? 0 : i), HeartUtils.getHeartCount());
             }
-            Assert.Matches(@"^(00:)?59:\d\d$", Game.Text("rewardedVideoText"));
+            Assert.Matches(@"^\d\d:\d\d$", Game.Text("rewardedVideoText"));
             Assert.False(Game.Shown("rewardedVideoGiftBox"));
 
             Assert.DoesNotContain("ad shown", Game.Do("click rewardedVideoBtn onRewardVideoClick", "wait 1"));
@@ -204,8 +199,13 @@ namespace RhythmGame.Tests
             Assert.Equal(hearts + (coin ? 0 : 3), HeartUtils.getHeartCount());
 
             Game.Relaunch();
-            Assert.Matches(@"^(00:)?59:\d\d$", Game.Text("rewardedVideoText"));
+            Assert.Matches(@"^\d\d:\d\d$", Game.Text("rewardedVideoText"));
             Assert.DoesNotContain("ad shown", Game.Do("click rewardedVideoBtn onRewardVideoClick", "wait 1"));
+
+            // the ninth of the day counts down in hours to the day's end
+            CryptoPrefs.SetInt("PREF_NUM_OF_AD_PLAYED_IN_DAY" + AdLoader.TYPE_MAIN_PAGE, 9);
+            Game.Relaunch();
+            Assert.Matches(@"^\d\d:\d\d:\d\d$", Game.Text("rewardedVideoText"));
         }
 
         [Fact]

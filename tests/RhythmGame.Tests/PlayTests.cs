@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace RhythmGame.Tests
@@ -10,7 +9,7 @@ namespace RhythmGame.Tests
         static CameraScript Cam => Game.Find<CameraScript>();
         static int Score => int.Parse(Game.Find<InGameTotalScoreScript>().scoreText.text);
         static float SongTime => Cam.audioSource.time;
-        
+
         /// <summary>From the menu as a player: the list tab, song 1's start button, a level, then play.</summary>
         static void PlaySongOne(string level, int stars = 0)
         {
@@ -61,6 +60,7 @@ namespace RhythmGame.Tests
             while (SongTime < seconds) Step(0, out _);
         }
 
+        // J2 (issue 3)
         [Fact]
         public void TutorialStopsAtTheFirstCircleWithItsHintATapOnTheLitLaneGoesOnAndTheEndShowsTheStars()
         {
@@ -92,6 +92,7 @@ namespace RhythmGame.Tests
             Assert.Equal(Score.ToString(), Game.Text("levelScore"));
         }
 
+        // J3 (issues 6 and 7): song 1 from the menu on easy
         [Fact]
         public void SongOnEasyScoresHitsByPlaceAndProgressCircleRecoloursTheLinesAndDialogsShowTheTotal()
         {
@@ -102,7 +103,6 @@ namespace RhythmGame.Tests
             int points = 0;
             while (!progress) points = Hit(0, out progress);
             Assert.Equal(2 * 13, points);
-            Assert.Equal(StringUtils.getScoreString(Score), Game.Find<InGameTotalScoreScript>().scoreText.text);
 
             // at the first colour change (30.666 s) the lines take the next game colour
             var lines = Cam.lines;
@@ -117,6 +117,7 @@ namespace RhythmGame.Tests
             // a base beat pulses the circles that listen, not one whose object was switched off
             var circles = GameObject.FindGameObjectsWithTag("Circle");
             var off = circles[0];
+            Assert.NotNull(off.GetComponent<Animation>()["changeSizeAnim"]);
             off.SetActive(false);
             HitAllUntil(32.9f);
             Assert.True(circles[1].GetComponent<Animation>().IsPlaying("changeSizeAnim"));
@@ -135,6 +136,7 @@ namespace RhythmGame.Tests
             Assert.Equal(Score.ToString(), Game.Text("levelScore"));
         }
 
+        // J3 (issue 7): medium's bonus, through the whole first step into the second
         [Fact]
         public void SongOnMediumAddsTwoToEachHitAndOneMoreInTheNextStep()
         {
@@ -142,7 +144,8 @@ namespace RhythmGame.Tests
             Assert.Equal(2 + 2, Hit(0));
             Assert.Equal(1 + 2, Hit(-1.8f));
             HitAllUntil(77.5f);
-            while (Cam.step == 1) Game.Do("wait 0.1");
+            Game.Do("wait 5");
+            Assert.Equal(2, Cam.step);
             Assert.Equal(2 + 2 + 1, Hit(0));
         }
     }

@@ -53,6 +53,7 @@ namespace RhythmGame.Tests
             Game.ReturningLaunch();
             DBUtils.setTrustedScore(1234);
             Game.Do("click listTab onListTabClicked", "click listScoreBtn onScoreClicked");
+            Assert.True(Game.Shown("customDialog"));
             var dialog = Game.Find<CustomDialogScript>();
             Assert.Equal("امتیاز شما: 1234", dialog.title.text);
             Assert.Equal("note_in_dialog", dialog.icon.sprite.name);
@@ -159,8 +160,9 @@ namespace RhythmGame.Tests
             Assert.Equal(3, VitualItemsPanel.getActiveItemId());
             Assert.True(Item("vitualItem3").activeIcon.gameObject.activeSelf);
 
-            Game.Do("click vitualItem1 onBuyClicked");
-            Assert.Equal(1, VitualItemsPanel.getActiveItemId());
+            // the flower is free at the config's 100% off
+            Game.Do("click vitualItem2 onBuyClicked");
+            Assert.Equal(2, VitualItemsPanel.getActiveItemId());
             Assert.False(Item("vitualItem3").activeIcon.gameObject.activeSelf);
             Assert.Equal("فعال کن!", Item("vitualItem3").btnTitle.text);
             Game.Do("click vitualItem3 onBuyClicked");
@@ -188,7 +190,7 @@ namespace RhythmGame.Tests
             Assert.Equal("/+" + ConfigData.getLastConfig().numberOfHeartAfterOneHour, Store.numberOfHeartAfterOneHourText.text);
             Assert.Equal(0, HeartUtils.getHeartCount());
 
-            Game.Do("wait 3600");
+            Game.Do("click homeTab onHomeTabClicked", "wait 3600");
             Assert.Equal(5, HeartUtils.getHeartCount());
             Assert.False(Store.heartTimerPanel.activeSelf);
             Assert.Equal("5", Store.heartCount.text);
