@@ -243,6 +243,7 @@ public class CameraScript : MonoBehaviour
     private void OnDestroy()
     {
         HeartUtils.countsChanged -= updateBoosterCountsText;
+        Time.timeScale = 1f;
     }
 
     private void Update()

@@ -206,7 +206,7 @@ public class HeartDialogScript : MonoBehaviour {
     }
 
     public bool isShowingAnyAddtPanel() {
-        return heartMainPanel.activeSelf || coinsMainPanel.gameObject.activeSelf;
+        return heartMainPanel.activeInHierarchy || coinsMainPanel.gameObject.activeInHierarchy;
     }
 
     private void onHeartNumChanged() {

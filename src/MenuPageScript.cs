@@ -34,6 +34,7 @@ public class MenuPageScript : MonoBehaviour
 
         if (openInList)
         {
+            openInList = false;
             onListTabClicked();
             tabbarScript.onListTabClicked();
         }

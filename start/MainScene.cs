@@ -45,11 +45,12 @@ namespace GameStart
             cs.errordBoosterEffect = UI("errordBoosterEffect", game, false);
 
             cs.boostersBtnPanel = UI("boostersBtnPanel", game, true);
-            var booster = UI("fastBoosterButton", cs.boostersBtnPanel, true);
-            cs.fastBoosterSelected = UI("fastBoosterSelected", booster, false);
-            cs.fastBoosterUnSelected = UI("fastBoosterUnSelected", booster, true);
-            cs.fastBoosterCount = Txt("fastBoosterCount", booster);
-            booster = UI("shieldBoosterButton", cs.boostersBtnPanel, true);
+            // The fast booster's two states are its buttons, the count on the unselected one, so
+            // nothing of it is left once CameraScript hides them (medium and hard).
+            cs.fastBoosterSelected = UI("fastBoosterSelected", cs.boostersBtnPanel, false);
+            cs.fastBoosterUnSelected = UI("fastBoosterUnSelected", cs.boostersBtnPanel, true);
+            cs.fastBoosterCount = Txt("fastBoosterCount", cs.fastBoosterUnSelected);
+            var booster = UI("shieldBoosterButton", cs.boostersBtnPanel, true);
             cs.shieldBoosterSelected = UI("shieldBoosterSelected", booster, false);
             cs.shieldBoosterUnSelected = UI("shieldBoosterUnSelected", booster, true);
             cs.shieldBoosterCount = Txt("shieldBoosterCount", booster);

@@ -230,8 +230,12 @@ namespace RhythmGame.Tests
             Assert.NotEqual(0, Cam.scoreScript.getScoreNum());
             Until(() => Errors == "2/3");
 
-            StartSong("easyBtn onEasySelected", () => HeartUtils.increaseFastBooster(1));
-            Game.Do("click fastBoosterButton onFastBoosterClicked", "click playButton onPlayButtonClick");
+            // leaving during the fast step gives the next game the normal time back
+            StartSong("easyBtn onEasySelected", () => HeartUtils.increaseFastBooster(2));
+            Game.Do("click fastBoosterUnSelected onFastBoosterClicked", "click playButton onPlayButtonClick",
+                "click pauseButton onPauseClick", "click restartButton onRestartClickInPause", "wait 1");
+            Assert.Equal(1f, Time.timeScale);
+            Game.Do("click fastBoosterUnSelected onFastBoosterClicked", "click playButton onPlayButtonClick");
             Assert.Equal(0, HeartUtils.getFastBoosterCount());
             Assert.True(Game.Shown("boosterBg"));
             Assert.Equal(20f, Time.timeScale);
@@ -243,6 +247,7 @@ namespace RhythmGame.Tests
 
             StartSong("mediumBtn onMeduimSelected", () => { DBUtils.setStarsCount(1, 3); HeartUtils.increaseFastBooster(1); });
             Assert.False(Game.Shown("fastBoosterSelected") || Game.Shown("fastBoosterUnSelected"));
+            Assert.False(Game.Shown("fastBoosterCount"));
         }
     }
 }

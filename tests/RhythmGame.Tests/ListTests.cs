@@ -44,9 +44,10 @@ namespace RhythmGame.Tests
             return shown;
         }
 
+        // the server's songs but the bundled song 1, which stays in the catalogue alone
         static IEnumerable<string> ServerTitles() => JsonHelper.FromJson<MusicItemWrapper>(File.ReadAllText(
                 Path.Combine(AppContext.BaseDirectory, "levels/music-levels.example/api/e/list.css")))
-            .Select(m => m.title.Split('-')[0].Trim());
+            .Where(m => m.id != 1).Select(m => m.title.Split('-')[0].Trim());
 
         static string Song1Title => DBUtils.getDbMusic().Single(m => m.id == 1).title.Split('-')[0].Trim();
 

@@ -35,7 +35,7 @@ namespace RhythmGame.Tests
             StartSongOneEasy();
             Assert.Equal("main", Game.Scene);
             // the fast booster plays step 1 to its end; the first errors of step 2 then end the game
-            Game.Do("click fastBoosterButton onFastBoosterClicked", "click playButton onPlayButtonClick");
+            Game.Do("click fastBoosterUnSelected onFastBoosterClicked", "click playButton onPlayButtonClick");
             for (int i = 0; i < 90 && !Game.Shown("errorDialog"); i++) Game.Do("wait 1");
             Game.Do("wait 1", "click endGameButton onEndGameClick", "wait 3");
 
@@ -72,6 +72,9 @@ namespace RhythmGame.Tests
             Assert.Equal("selectedImage", Sprite("listBg"));
             Assert.Equal("unselectedImage", Sprite("homeBg"));
 
+            // the store opened over the list closes with the back key first, then the list leads home
+            Game.Do("click storeTab onStoreTabClicked", "key escape");
+            Assert.False(Game.Shown("bacground"));
             Game.Do("key escape", "wait 1");
             Assert.True(Game.Shown("home"));
             Assert.False(Game.Shown("list"));
@@ -113,6 +116,12 @@ namespace RhythmGame.Tests
             Game.Do("click nativeAdOkBtn onOkButtonTapped");
             Assert.Contains("native ad clicked: YOUR_AFTER_LEVEL_NATIVE_ZONE_ID", Game.Output.ToString());
             Assert.False(Game.Shown("nativeAdDialog"));
+
+            // the list's back key and back button still lead home
+            Game.Do("key escape", "wait 1");
+            Assert.True(Game.Shown("home"));
+            Game.Do("click listTab onListTabClicked", "click listBackBtn onBackButtonClicked", "wait 1");
+            Assert.True(Game.Shown("home"));
         }
 
         [Fact]
@@ -251,6 +260,11 @@ namespace RhythmGame.Tests
             Assert.Contains("scores loaded: YOUR_LEADERBOARD_ID 700", shown);
             Assert.Equal(700, DBUtils.getTrustedScore());
             Assert.Equal("700", Game.Text("scoreTxt"));
+
+            // song 1's board comes with the server's list
+            DBUtils.setMusicBest(1, 12, new MusicItemWrapper().msl);
+            Game.Do("click listTab onListTabClicked", "wait 1", "click _start_button onStartBtnClicked", "wait 1");
+            Assert.Contains("leaderboard board_song_1: 1. you 12", Game.Do("click moreBtn onMoreDetailsClicked"));
         }
 
         [Fact]
