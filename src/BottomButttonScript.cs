@@ -211,7 +211,7 @@ public class BottomButttonScript : MonoBehaviour
             }
             hittedCircle.Clear ();
         }
-        else if (currentlyTouchingCircle.Count < hittedCircle.Count)
+        else
         {
             foreach (CircleScript hittedCircleScript in new List<CircleScript> (hittedCircle))
             {

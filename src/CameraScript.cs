@@ -751,17 +751,17 @@ public class CameraScript : MonoBehaviour
         gramaphoneDiskAnimator.enabled = true;
         isStarted = true;
 
-        if (fastBoosterSelected.activeSelf)
+        if (fastBoosterSelected.activeInHierarchy)
         {
             HeartUtils.decreaseFastBoosterCount();
         }
 
-        if (shieldBoosterSelected.activeSelf)
+        if (shieldBoosterSelected.activeInHierarchy)
         {
             HeartUtils.decreaseShieldBoosterCount();
         }
 
-        if (errorBoosterSelected.activeSelf)
+        if (errorBoosterSelected.activeInHierarchy)
         {
             HeartUtils.decreaseErrorBoosterCount();
         }

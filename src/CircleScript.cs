@@ -273,7 +273,7 @@ public class CircleScript : MonoBehaviour
 
 		GameObject createNewScoreCircle ()
 		{
-				GameObject ground = (GameObject)Instantiate (ScoreCircle, new Vector2 (0f, 0), new Quaternion (0, 0, 0, 0));
+				GameObject ground = (GameObject)Instantiate (ScoreCircle, new Vector2 (0f, 0), Quaternion.identity);
 				ground.transform.SetParent (ParentForScorScript);
 				return ground;
 		}

@@ -60,6 +60,7 @@ public class DownloadHelper : MonoBehaviour
 			DBUtils.updateDBItems(items);
 			onSuccess(items);
 		}
+        www.Dispose();
     }
 
 
@@ -206,6 +207,7 @@ public class DownloadHelper : MonoBehaviour
             {
                 StartCoroutine(DownloadMusicFile(music,false,JsonUtility.FromJson<MusicItem>(AndroidCaller.decrypt(www.downloadHandler.text)).musicUrl));
             }
+            www.Dispose();
         }
         else
         {
@@ -239,11 +241,12 @@ public class DownloadHelper : MonoBehaviour
         {
             uwr.Dispose();
         }
-        uwr = UnityWebRequestMultimedia.GetAudioClip(musicItemWrapper.previewUrl, AudioType.MPEG);
+        UnityWebRequest request = UnityWebRequestMultimedia.GetAudioClip(musicItemWrapper.previewUrl, AudioType.MPEG);
+        uwr = request;
         yield return uwr.SendWebRequest();
-        // If cancelPreviewDownload has cleared the field in the meantime, the coroutine ends
-        // without calling either callback.
-        if (uwr == null)
+        // If cancelPreviewDownload has cleared the field, or a newer preview has replaced it, in the
+        // meantime, the coroutine ends without calling either callback.
+        if (uwr != request)
             yield break;
         if (uwr.isNetworkError || uwr.isHttpError)
         {
@@ -362,6 +365,7 @@ public class DownloadHelper : MonoBehaviour
 			ConfigData.saveConfig(www.downloadHandler.text);
 			
 		}
+		www.Dispose();
 	}
 
 	/// <summary>

@@ -201,6 +201,7 @@ public class ListController : MonoBehaviour {
                 var jsonData = AndroidCaller.decrypt(www.downloadHandler.text);
                 currentMusicItem = JsonUtility.FromJson<MusicItem>(jsonData);
             }
+            www.Dispose();
         }
         CameraScript.setMusicData(currentMusicItem, musicItemWrapper.leaderboardId, musicItemWrapper.msl, currentAudioClip, false, dificalty);
         tabbarScript.gameObject.SetActive(false);
@@ -215,7 +216,7 @@ public class ListController : MonoBehaviour {
 
         while (!asyncLoad.isDone)
         {
-            if (asyncLoad.progress >= 0.09f)
+            if (asyncLoad.progress >= 0.09f && !asyncLoad.allowSceneActivation)
             {
                 HeartUtils.decreaseHeart();
                 if (this.audioSource.isPlaying) {

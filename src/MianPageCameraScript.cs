@@ -244,6 +244,7 @@ public class MianPageCameraScript : MonoBehaviour
                 return;
             }
 
+            isInSettingProcess = false;
             showLoadingForScoreBtn();
             Social.localUser.Authenticate(success =>
             {

@@ -320,10 +320,12 @@ public class MyListItem : AddComponent.ListItemBase
         }
         else if (cerrentMusicItem != null && cerrentMusicItem.id == music.id)
         {
+            uwr.Dispose();
             StartCoroutine(loadFromFile(music));
             yield return null;
             yield break;
         }
+        uwr.Dispose();
     }
 
     IEnumerator loadFromFile(MusicItemWrapper music)
@@ -335,7 +337,9 @@ public class MyListItem : AddComponent.ListItemBase
             yield return null;
         }
 
-        _cover.texture = www.texture;
+        if (cerrentMusicItem != null && cerrentMusicItem.id == music.id)
+            _cover.texture = www.texture;
+        www.Dispose();
     }
 
 

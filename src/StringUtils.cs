@@ -17,13 +17,13 @@ public static class StringUtils {
 
             scoreStirng = score.ToString();
 
-        }else if (score < 1000000) {
+        }else if (score < 999950) {
 
             // Scaled values get one decimal and a suffix, and then any ".0" is removed: 1500 gives
-            // "1.5k", 2000 gives "2k" and 1000000 gives "1m". Scores of one billion or more show
-            // ":D".
+            // "1.5k", 2000 gives "2k" and 999950 and 1000000 give "1m". A suffix ends where its
+            // value would round to 1000, so scores from 999950000 on show ":D".
             scoreStirng = (score / 1000f).ToString("F1")+"k";
-        }else if (score < 1000000000) {
+        }else if (score < 999950000) {
 
             scoreStirng = (score / 1000000f).ToString("F1")+"m";
 

@@ -111,8 +111,8 @@ namespace RhythmGame.Tests
         [Fact]
         public void J5_EasyStarsAt30And60PercentAndAtStep1sEnd_NextStepFaster_AfterTheLastStepTheCircleAsksToGoOn()
         {
-            StartSong("easyBtn onEasySelected");
-            Game.Do("click playButton onPlayButtonClick");
+            StartSong("easyBtn onEasySelected", () => HeartUtils.increaseShieldBooster(2));
+            Game.Do("click shieldBoosterButton onShieldBoosterClicked", "click playButton onPlayButtonClick");
             PlayUntilAudio(23);
             Assert.Equal(0, Medals);
             PlayUntilAudio(24);
@@ -135,6 +135,7 @@ namespace RhythmGame.Tests
             Game.Do("click playButton onPlayButtonClick", "wait 1");
             Assert.False(Game.Shown("description"));
             Assert.True(Cam.audioSource.isPlaying);
+            Assert.Equal(1, HeartUtils.getShieldBoosterCount());
         }
 
         [Fact]

@@ -168,6 +168,12 @@ namespace RhythmGame.Tests
             Assert.False(Game.Shown(S101 + "_selecetPanel_pause_sample_btn"));
             Assert.True(Game.Shown(Song1 + "_selecetPanel_pause_sample_btn"));
             Assert.True(Game.Find<ListController>().GetComponent<AudioSource>().isPlaying);
+
+            // a preview started while another still loads: only the later one is playing
+            Act("click " + S102 + "_selecetPanel_play_sample_btn onPlaySampleClicked",
+                "click " + S101 + "_selecetPanel_play_sample_btn onPlaySampleClicked", "wait 1");
+            Assert.False(Game.Obj("MyListItem3").GetComponent<MyListItem>().cerrentMusicItem.isPlayingPreviewNow());
+            Assert.True(Game.Shown(S101 + "_selecetPanel_pause_sample_btn"));
         }
 
         // J17

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -260,6 +261,21 @@ namespace RhythmGame.Tests
             Assert.Contains("scores loaded: YOUR_LEADERBOARD_ID 700", shown);
             Assert.Equal(700, DBUtils.getTrustedScore());
             Assert.Equal("700", Game.Text("scoreTxt"));
+
+            // without Play Games its download panel; back from installing it the board shows, and only once
+            var installed = (string[])typeof(AndroidJavaObject).Assembly.GetType("UnityEngine.Android.Phone")
+                .GetField("installedPackages", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            installed[0] = "none";
+            try { Game.Do("click scoreBtn onLeaderBordClick"); }
+            finally { installed[0] = "com.google.android.play.games"; }
+            Assert.True(Game.Shown("downloadGooglePlayPanel"));
+            Game.Do("click downloadGPSBtn onDownloadGPSClicked");
+            foreach (bool boardShown in new[] { true, false })
+            {
+                int printed = Game.Output.ToString().Length;
+                Engine.ApplicationPause(false);
+                Assert.Equal(boardShown, Game.Output.ToString().Substring(printed).Contains("leaderboards: "));
+            }
 
             // song 1's board comes with the server's list
             DBUtils.setMusicBest(1, 12, new MusicItemWrapper().msl);

@@ -78,11 +78,12 @@ namespace UnityEngine.Networking
         long Delivered => finished ? body.Length : sentFrame < 0 ? 0 : local && Time.frameCount > sentFrame ? body.Length
             : Math.Min(body.Length, (long)(Time.frameCount - sentFrame) * Chunk);
 
-        // Done once the whole body is delivered (at the earliest on the next frame); a disposed request never is.
+        // Done once the whole body is delivered (at the earliest on the next frame), or once disposed in flight (aborted).
         bool Poll()
         {
             if (finished) return true;
-            if (sentFrame < 0 || disposed) return false;
+            if (sentFrame < 0) return false;
+            if (disposed) Fail("Request aborted");
             if (!netError && (Time.frameCount <= sentFrame || Delivered < body.Length)) return false;
             finished = true;
             if (downloadHandler != null) downloadHandler.Receive(netError ? null : body, !netError && code < 400);
