@@ -5,7 +5,7 @@ using Xunit;
 
 namespace RhythmGame.Tests
 {
-    // Playing a song (J4-J7): misses and the error dialog, steps and medals, pause, boosters.
+    // Playing a song: misses and the error dialog, steps and medals, pause, boosters.
     public class GameRulesTests
     {
         static CameraScript Cam => Game.Find<CameraScript>();
@@ -44,7 +44,7 @@ namespace RhythmGame.Tests
         static void PlayUntilAudio(float seconds) => Until(() => Cam.audioSource.time >= seconds, true);
 
         [Fact]
-        public void J4_MissesAndEmptyTapsCountErrors_PastTheLimitTheErrorDialog_ResumeCosts40Then80_TooFewCoinsOpenTheCoinStore()
+        public void MissesAndEmptyTapsCountErrors_PastTheLimitTheErrorDialog_ResumeCosts40Then80_TooFewCoinsOpenTheCoinStore()
         {
             StartSong("easyBtn onEasySelected", () => { HeartUtils.increaseCoin(100); Config(c => c.percentOfShowAddInError = 0); });
             Game.Do("click playButton onPlayButtonClick");
@@ -78,7 +78,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J4_VideoResumeOnlyAtCost40ByTheConfigsChance_ResumeHiddenPast160_EndLeavesTheGame()
+        public void VideoResumeOnlyAtCost40ByTheConfigsChance_ResumeHiddenPast160_EndLeavesTheGame()
         {
             StartSong("easyBtn onEasySelected", () => { HeartUtils.increaseCoin(1000); Config(c => c.percentOfShowAddInError = 101); });
             Game.Do("click playButton onPlayButtonClick");
@@ -109,7 +109,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J5_EasyStarsAt30And60PercentAndAtStep1sEnd_NextStepFaster_AfterTheLastStepTheCircleAsksToGoOn()
+        public void EasyStarsAt30And60PercentAndAtStep1sEnd_NextStepFaster_AfterTheLastStepTheCircleAsksToGoOn()
         {
             StartSong("easyBtn onEasySelected", () => HeartUtils.increaseShieldBooster(2));
             Game.Do("click shieldBoosterButton onShieldBoosterClicked", "click playButton onPlayButtonClick");
@@ -139,7 +139,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J6_PauseShowsScoreAndBest_ResumeCountsDown_RestartTakesAHeart_HomeOpensTheMenu()
+        public void PauseShowsScoreAndBest_ResumeCountsDown_RestartTakesAHeart_HomeOpensTheMenu()
         {
             StartSong("easyBtn onEasySelected", () => DBUtils.setMusicBest(1, 345, new MusicItemWrapper().msl));
             Game.Do("click playButton onPlayButtonClick");
@@ -175,7 +175,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J6_BackKeyPauses_AfterTheLastHeartRestartOpensTheHeartStore_BackKeyClosesIt()
+        public void BackKeyPauses_AfterTheLastHeartRestartOpensTheHeartStore_BackKeyClosesIt()
         {
             StartSong("easyBtn onEasySelected", () => { while (HeartUtils.getHeartCount() > 1) HeartUtils.decreaseHeart(); });
             Game.Do("click playButton onPlayButtonClick", "wait 2", "key escape");
@@ -190,7 +190,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J7_BoosterUsedIsCountedDown_NoneOwnedOpensTheBoosterStore_ErrorBoosterRaisesTheLimitByTheConfigsCount()
+        public void BoosterUsedIsCountedDown_NoneOwnedOpensTheBoosterStore_ErrorBoosterRaisesTheLimitByTheConfigsCount()
         {
             StartSong("easyBtn onEasySelected", () => Config(c => c.errorBoosterCount = 5));
             Game.Do("click errorBoosterButton onErrorBoosterClicked");
@@ -214,7 +214,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J7_ShieldStopsErrorsFor5Seconds_FastOnlyOnEasyRunsStep1FastWithoutErrors()
+        public void ShieldStopsErrorsFor5Seconds_FastOnlyOnEasyRunsStep1FastWithoutErrors()
         {
             StartSong("easyBtn onEasySelected", () => HeartUtils.increaseShieldBooster(1));
             Game.Do("click shieldBoosterButton onShieldBoosterClicked", "click playButton onPlayButtonClick");

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace RhythmGame.Tests
 {
-    /// <summary>The song list (J14), downloads (J15), previews (J16), locks (J17) and starting a song (J18).</summary>
+    /// <summary>The song list, downloads, previews, locks and starting a song.</summary>
     public class ListTests
     {
         const string Song1 = "MyListItem0/_musicItemPanel/", S101 = "MyListItem2/_musicItemPanel/", S102 = "MyListItem3/_musicItemPanel/",
@@ -57,7 +57,6 @@ namespace RhythmGame.Tests
             Assert.True(Game.Shown(S101 + "_start_button"));
         }
 
-        // J14 (issue 9, issue 5)
         [Fact]
         public void SongListShowsTheCatalogueTheHeaderTheServerSongsAndAnAdAndScrollsDownToTheHeader()
         {
@@ -84,7 +83,6 @@ namespace RhythmGame.Tests
             Assert.False(Game.Shown("ScrolDownButton"));
         }
 
-        // J14 (issue 5)
         [Fact]
         public void SongListWithTheServerDownShowsRetryAndRetryFillsIt()
         {
@@ -100,7 +98,6 @@ namespace RhythmGame.Tests
             Assert.Equal("8", Game.Text("ScrolDownButtonText"));
         }
 
-        // J15 (issue 5)
         [Fact]
         public void DownloadGoesThroughItsProgressAndEndsPlayableWithItsFiles()
         {
@@ -127,7 +124,7 @@ namespace RhythmGame.Tests
             Assert.Equal("7", Game.Text("ScrolDownButtonText"));
         }
 
-        // J15 (issue 5): a failure clears the download, so the button works again
+        // a failure clears the download, so the button works again
         [Fact]
         public void FailedDownloadGivesTheDownloadButtonBackAndItCanBeDownloadedAgain()
         {
@@ -142,7 +139,6 @@ namespace RhythmGame.Tests
             Download101();
         }
 
-        // J16
         [Fact]
         public void PreviewPlaysAndPauses()
         {
@@ -157,7 +153,7 @@ namespace RhythmGame.Tests
             Assert.False(audio.isPlaying);
         }
 
-        // J16: a downloaded song's preview (from its file) stops the server one and gives its play button back
+        // a downloaded song's preview (from its file) stops the server one and gives its play button back
         [Fact]
         public void SecondPreviewStopsTheFirstAndGivesItsPlayButtonBack()
         {
@@ -176,7 +172,6 @@ namespace RhythmGame.Tests
             Assert.True(Game.Shown(S101 + "_selecetPanel_pause_sample_btn"));
         }
 
-        // J17
         [Fact]
         public void CoinUnlockTakesThePriceAndTooFewCoinsSaysHowManyAreMissing()
         {
@@ -196,7 +191,6 @@ namespace RhythmGame.Tests
             Assert.True(new MusicItemWrapper { id = 102 }.isUnlocked());
         }
 
-        // J17
         [Fact]
         public void VideoUnlockOpensTheSong()
         {
@@ -206,7 +200,7 @@ namespace RhythmGame.Tests
             Assert.True(Game.Shown(S103 + "_download_button"));
         }
 
-        // J17: the locks open at exactly the stars and the score they ask for (J14: the song shows its stars)
+        // the locks open at exactly the stars and the score they ask for (the song shows its stars)
         [Fact]
         public void StarAndScoreLocksOpenAtTheirCounts()
         {
@@ -227,7 +221,6 @@ namespace RhythmGame.Tests
             Assert.Equal(MyListItem.redColor, Game.Obj(Song1 + "_star3").GetComponent<UnityEngine.UI.Image>().color);
         }
 
-        // J18
         [Fact]
         public void WithNoHeartStartingShowsAToastAndTheHeartStore()
         {
@@ -240,7 +233,7 @@ namespace RhythmGame.Tests
             Assert.Equal("menu", Game.Scene);
         }
 
-        // J18 (issue 13): medium needs three stars, hard a cup; the dialog names what is missing
+        // medium needs three stars, hard a cup; the dialog names what is missing
         [Fact]
         public void LevelDialogLocksMediumBelowThreeStarsAndNamesTheNeeds()
         {
@@ -262,7 +255,7 @@ namespace RhythmGame.Tests
             Assert.Equal(2, CameraScript.dificaulty);
         }
 
-        // J18 (issue 5: a downloaded song)
+        // a downloaded song
         [Fact]
         public void StartedSongSpendsExactlyOneHeartAndOpensTheGameWithThatSong()
         {

@@ -27,7 +27,7 @@ namespace RhythmGame.Tests
             (HeartUtils.getFastBoosterCount() + HeartUtils.getShieldBoosterCount() + HeartUtils.getErrorBoosterCount());
 
         [Fact]
-        public void J8_ASongPlayedToItsEndFromTheMenuStoresMedalsBestAndTotal_TheGiftAddsItsCoins_AndTheWinningSoundPlays()
+        public void ASongPlayedToItsEndFromTheMenuStoresMedalsBestAndTotal_TheGiftAddsItsCoins_AndTheWinningSoundPlays()
         {
             Menu();
             DBUtils.setTrustedScore(100);
@@ -61,7 +61,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J9_TabsSwitchPages_TheBackKeyLeavesTheListThenClosesTheWheelThenQuits()
+        public void TabsSwitchPages_TheBackKeyLeavesTheListThenClosesTheWheelThenQuits()
         {
             Menu();
             Assert.False(Game.Shown("list"));
@@ -99,7 +99,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J9_AfterALevelTheMenuOpensOnTheListWithTheNativeAd_ItsButtonOpensTheAdAndClosesIt()
+        public void AfterALevelTheMenuOpensOnTheListWithTheNativeAd_ItsButtonOpensTheAdAndClosesIt()
         {
             Menu();
             StartSongOneEasy();
@@ -126,7 +126,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J10_HomeShowsTheMedalTotalsOfTheCatalogueAndTheTotalScore()
+        public void HomeShowsTheMedalTotalsOfTheCatalogueAndTheTotalScore()
         {
             Menu();
             DBUtils.setStarsCount(1, 3);
@@ -145,7 +145,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J10_TheConfigPopupShowsItsTextUntilClosed_ThenNotAgain()
+        public void TheConfigPopupShowsItsTextUntilClosed_ThenNotAgain()
         {
             Menu();
             Assert.True(Game.Shown("popupPanel"));
@@ -163,7 +163,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J10_TheUnlimitedHeartNoticeReplacesTheWheel_TheBackKeyLeavesIt_ItsButtonGives5000CoinsOnce()
+        public void TheUnlimitedHeartNoticeReplacesTheWheel_TheBackKeyLeavesIt_ItsButtonGives5000CoinsOnce()
         {
             Menu();
             CryptoPrefs.SetInt("PREF_IS_UNLIMIT_HEART", 1);
@@ -189,7 +189,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J11_TheHomeVideoGivesItsRewardThreeTimes_TheFourthIsRefusedWithACountdown()
+        public void TheHomeVideoGivesItsRewardThreeTimes_TheFourthIsRefusedWithACountdown()
         {
             Menu();
             bool coin = Game.Text("rewardedVideoText").Contains("سکه");
@@ -219,7 +219,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J12_ASpinGivesOnePrizeAndClosesTheWheel_TheButtonCountsDown_AfterThePeriodTheWheelOpensAgain()
+        public void ASpinGivesOnePrizeAndClosesTheWheel_TheButtonCountsDown_AfterThePeriodTheWheelOpensAgain()
         {
             Menu();
             Assert.True(Game.Shown("fortuneWheel"));
@@ -245,7 +245,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J13_TheLeaderboardButtonReportsTheTotalScoreAndShowsTheBoard_AHigherBoardScoreIsTakenBack()
+        public void TheLeaderboardButtonReportsTheTotalScoreAndShowsTheBoard_AHigherBoardScoreIsTakenBack()
         {
             Menu();
             DBUtils.setTrustedScore(700);
@@ -284,7 +284,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J13_RateOpensTheStorePage_InstagramOpensItsPage_TheHomeNativeAdOpensOnAClearBackground()
+        public void RateOpensTheStorePage_InstagramOpensItsPage_TheHomeNativeAdOpensOnAClearBackground()
         {
             Menu();
             string shown = Game.Do("click rateBtn onRateBtnClicked", "click instaBtn onInstaClick");
@@ -299,7 +299,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J26_TheMenuPlaysItsMusicAcrossTabs_StartingASongStopsIt()
+        public void TheMenuPlaysItsMusicAcrossTabs_StartingASongStopsIt()
         {
             Menu();
             Assert.True(MenuMusic.isPlaying);

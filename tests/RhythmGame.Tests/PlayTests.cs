@@ -60,7 +60,6 @@ namespace RhythmGame.Tests
             while (SongTime < seconds) Step(0, out _);
         }
 
-        // J2 (issue 3)
         [Fact]
         public void TutorialStopsAtTheFirstCircleWithItsHintATapOnTheLitLaneGoesOnAndTheEndShowsTheStars()
         {
@@ -92,7 +91,7 @@ namespace RhythmGame.Tests
             Assert.Equal(Score.ToString(), Game.Text("levelScore"));
         }
 
-        // J3 (issues 6 and 7): song 1 from the menu on easy
+        // song 1 from the menu on easy
         [Fact]
         public void SongOnEasyScoresHitsByPlaceAndProgressCircleRecoloursTheLinesAndDialogsShowTheTotal()
         {
@@ -136,7 +135,7 @@ namespace RhythmGame.Tests
             Assert.Equal(Score.ToString(), Game.Text("levelScore"));
         }
 
-        // J3 (issue 7): medium's bonus, through the whole first step into the second
+        // medium's bonus, through the whole first step into the second
         [Fact]
         public void SongOnMediumAddsTwoToEachHitAndOneMoreInTheNextStep()
         {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace RhythmGame.Tests
 {
-    // The store (J20-J24), the info and score dialogs (J19) and the heart timer (J25), in the menu as a player opens them.
+    // The store, the info and score dialogs and the heart timer, in the menu as a player opens them.
     public class StoreTests
     {
         static HeartDialogScript Store => Game.Find<HeartDialogScript>();
@@ -48,7 +48,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J19_ListScoreButtonShowsTheTotalScore_BoosterInfoShowsItsText_CloseHidesTheDialog()
+        public void ListScoreButtonShowsTheTotalScore_BoosterInfoShowsItsText_CloseHidesTheDialog()
         {
             Game.ReturningLaunch();
             DBUtils.setTrustedScore(1234);
@@ -70,7 +70,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J20_HeartsForCoinsAtTheConfigsPriceAndDiscount_TooFewCoinsSaysHowManyAreMissing()
+        public void HeartsForCoinsAtTheConfigsPriceAndDiscount_TooFewCoinsSaysHowManyAreMissing()
         {
             OpenStore(600, "heart", "onHeartTabClicked");
             // the level server's config: 10 hearts for 150 (not the built-in 200), 35 hearts 700 at 20% off
@@ -92,7 +92,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J21_BoosterForCoinsAtTheConfigsPrice_TooFewCoinsSaysHowManyAreMissing()
+        public void BoosterForCoinsAtTheConfigsPrice_TooFewCoinsSaysHowManyAreMissing()
         {
             OpenStore(100, "booster", "onBoosterTabClicked");
             Game.Do("click fastItem onBuyClicked", "wait 1");
@@ -107,7 +107,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J22_CoinPackUnpaidLeavesTheCoinsAndSaysSo_PaidAddsThePacksCoinsAndConsumesIt()
+        public void CoinPackUnpaidLeavesTheCoinsAndSaysSo_PaidAddsThePacksCoinsAndConsumesIt()
         {
             OpenStore(0, "coin", "onCoinsTabClicked");
             Game.Do("click coinItem1 onBuyClicked");
@@ -133,14 +133,14 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J22_FreeCoinsByVideo_TwentyEach_ThreeAnHourThenACountdown()
+        public void FreeCoinsByVideo_TwentyEach_ThreeAnHourThenACountdown()
         {
             OpenStore(0, "coin", "onCoinsTabClicked");
             WatchVideosUntilTheLimit("adCoinItem", HeartUtils.getCoinCount, 20);
         }
 
         [Fact]
-        public void J23_FreeHeartByVideo_OneEach_ThreeAnHourThenACountdown()
+        public void FreeHeartByVideo_OneEach_ThreeAnHourThenACountdown()
         {
             OpenStore(0, "heart", "onHeartTabClicked");
             WatchVideosUntilTheLimit("adHeartItem", HeartUtils.getHeartCount, 1);
@@ -148,7 +148,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J24_SkinBoughtWithCoinsDrawsTheNextGamesCircles_TooFewCoinsSaysHowMany_BoughtSkinActivatesFree()
+        public void SkinBoughtWithCoinsDrawsTheNextGamesCircles_TooFewCoinsSaysHowMany_BoughtSkinActivatesFree()
         {
             OpenStore(250, "item", "onItemsTabClicked");
             // the moon costs 300; the ice 250 at the config's 20% off
@@ -177,7 +177,7 @@ namespace RhythmGame.Tests
         }
 
         [Fact]
-        public void J25_SpendingTheLastHeartStartsTheHour_ItGoesOnAfterARelaunch_ThenFiveHearts()
+        public void SpendingTheLastHeartStartsTheHour_ItGoesOnAfterARelaunch_ThenFiveHearts()
         {
             Game.ReturningLaunch();
             for (int i = HeartUtils.getHeartCount(); i > 1; i--) HeartUtils.decreaseHeart();
