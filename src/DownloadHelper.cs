@@ -232,41 +232,41 @@ public class DownloadHelper : MonoBehaviour
     /// <summary>
     /// Being static, this allows only one preview request at a time across all instances.
     /// </summary>
-    static UnityWebRequest uwr;
+    static UnityWebRequest previewRequest;
 
     public IEnumerator downloadPreviewClip(Action<AudioClip, MusicItemWrapper> onSuccess, Action<MusicItemWrapper> onFail, MusicItemWrapper musicItemWrapper)
     {
         // Starting a new preview disposes the previous request.
-        if (uwr != null)
+        if (previewRequest != null)
         {
-            uwr.Dispose();
+            previewRequest.Dispose();
         }
         UnityWebRequest request = UnityWebRequestMultimedia.GetAudioClip(musicItemWrapper.previewUrl, AudioType.MPEG);
-        uwr = request;
-        yield return uwr.SendWebRequest();
+        previewRequest = request;
+        yield return previewRequest.SendWebRequest();
         // If cancelPreviewDownload has cleared the field, or a newer preview has replaced it, in the
         // meantime, the coroutine ends without calling either callback.
-        if (uwr != request)
+        if (previewRequest != request)
             yield break;
-        if (uwr.isNetworkError || uwr.isHttpError)
+        if (previewRequest.isNetworkError || previewRequest.isHttpError)
         {
             onFail(musicItemWrapper);
         }
         else
         {
-            if (uwr == null)
+            if (previewRequest == null)
                 yield break;
-            AudioClip clip = DownloadHandlerAudioClip.GetContent(uwr);
+            AudioClip clip = DownloadHandlerAudioClip.GetContent(previewRequest);
             onSuccess(clip, musicItemWrapper);
         }
     }
 
     public void cancelPreviewDownload()
     {
-        if (uwr != null)
+        if (previewRequest != null)
         {
-            uwr.Dispose();
-            uwr = null;
+            previewRequest.Dispose();
+            previewRequest = null;
         }
     }
 
@@ -301,14 +301,14 @@ public class DownloadHelper : MonoBehaviour
     private static string getMusicsPreviewDirectory()
     {
 
-        string musicsDirectory = Path.Combine(AndroidCaller.getInternalPath(), "previews");
+        string previewsDirectory = Path.Combine(AndroidCaller.getInternalPath(), "previews");
 
-        if (!Directory.Exists(musicsDirectory))
+        if (!Directory.Exists(previewsDirectory))
         {
-            Directory.CreateDirectory(musicsDirectory);
+            Directory.CreateDirectory(previewsDirectory);
         }
 
-        return musicsDirectory;
+        return previewsDirectory;
     }
 
     private static string getMusicsMetadataDirectory()
