@@ -177,8 +177,7 @@ public class ListController : MonoBehaviour {
             {
                 yield return null;
             }
-            var predownloadedMusic = (AudioClip)predownloadedMusicRequest.asset;
-            currentAudioClip = predownloadedMusic;
+            currentAudioClip = (AudioClip)predownloadedMusicRequest.asset;
 
             var predownloadedMusicDataRequest = Resources.LoadAsync<TextAsset>("data/" + musicItemWrapper.id);
             while (!predownloadedMusicDataRequest.isDone)
@@ -191,8 +190,7 @@ public class ListController : MonoBehaviour {
         {
             var uwr = new WWW("File://" + DownloadHelper.getMusicFileFullPath(musicItemWrapper));
             yield return uwr;
-            var clip = uwr.GetAudioClipCompressed(false, AudioType.MPEG);
-            currentAudioClip = clip;
+            currentAudioClip = uwr.GetAudioClipCompressed(false, AudioType.MPEG);
             
             UnityWebRequest www = UnityWebRequest.Get("File://" + DownloadHelper.getMusicMetadataFullPath(musicItemWrapper));
             yield return www.SendWebRequest();
