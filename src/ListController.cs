@@ -84,8 +84,8 @@ public class ListController : MonoBehaviour {
 
     void Update () {
         if (this.notDownloadedHeaderMusicItemWrapper != null) {
-            var tempHeight = _list.getItemPosition(this.musicsItemListData.IndexOf(this.notDownloadedHeaderMusicItemWrapper), 80) - 80 - 20;
-            if (_list._content.localPosition.y >= tempHeight || _list._content.localPosition.y >= _list._content.sizeDelta.y - _list._viewport.rect.height) {
+            var scrollUpThreshold = _list.getItemPosition(this.musicsItemListData.IndexOf(this.notDownloadedHeaderMusicItemWrapper), 80) - 80 - 20;
+            if (_list._content.localPosition.y >= scrollUpThreshold || _list._content.localPosition.y >= _list._content.sizeDelta.y - _list._viewport.rect.height) {
                 this.showScrollUp();
             } else {
                 this.showAndSyncScrollDown();
@@ -282,13 +282,13 @@ public class ListController : MonoBehaviour {
     IEnumerator onScrollByAnim(float desPosition) {
         _list.stopMovement();
         desPosition = Mathf.Min(desPosition, _list._content.sizeDelta.y - _list._viewport.rect.height);
-        var tempPos = _list._content.localPosition.y;
-        var step = Math.Abs((int)(desPosition - _list._content.localPosition.y)) / 50;
-        var scrollStep = (desPosition - _list._content.localPosition.y) / step;
+        var currentPosition = _list._content.localPosition.y;
+        var stepCount = Math.Abs((int)(desPosition - _list._content.localPosition.y)) / 50;
+        var scrollStep = (desPosition - _list._content.localPosition.y) / stepCount;
         
-        for (int i = 0; i < step; i++) {
-            tempPos += scrollStep;
-            _list._content.localPosition = new Vector2(_list._content.localPosition.x, tempPos);
+        for (int i = 0; i < stepCount; i++) {
+            currentPosition += scrollStep;
+            _list._content.localPosition = new Vector2(_list._content.localPosition.x, currentPosition);
             yield return null;
         }
         _list._content.localPosition = new Vector2(_list._content.localPosition.x, desPosition);
