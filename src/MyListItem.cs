@@ -330,8 +330,8 @@ public class MyListItem : AddComponent.ListItemBase
 
     IEnumerator loadFromFile(MusicItemWrapper music)
     {
-        string fullPath = "file://" + DownloadHelper.getMusicCoverFullPath(music);
-        WWW www = new WWW(fullPath);
+        string fileUrl = "file://" + DownloadHelper.getMusicCoverFullPath(music);
+        WWW www = new WWW(fileUrl);
         while (!www.isDone)
         {
             yield return null;
