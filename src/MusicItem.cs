@@ -26,14 +26,14 @@ public class MusicItem {
         }
         if (this.longBeatList != null && this.longBeatList.Count >= 2) {
             for (int i = 0; i < this.longBeatList.Count; i += 2) {
-                var tempValue = (int)((this.longBeatList[i + 1] / 1000f - this.longBeatList[i] / 1000f) / 0.3f);
-                minCrownReward += tempValue * 2;
+                var holdSteps = (int)((this.longBeatList[i + 1] / 1000f - this.longBeatList[i] / 1000f) / 0.3f);
+                minCrownReward += holdSteps * 2;
             }
         }
         if (this.doubleLongBeatList != null && this.doubleLongBeatList.Count >= 2) {
             for (int i = 0; i < this.doubleLongBeatList.Count; i += 2) {
-                var tempValue = (int)((this.doubleLongBeatList[i + 1] / 1000f - this.doubleLongBeatList[i] / 1000f) / 0.3f);
-                minCrownReward += tempValue * 4;
+                var holdSteps = (int)((this.doubleLongBeatList[i + 1] / 1000f - this.doubleLongBeatList[i] / 1000f) / 0.3f);
+                minCrownReward += holdSteps * 4;
             }
         }
         return minCrownReward;
