@@ -206,7 +206,7 @@ public class MianPageCameraScript : MonoBehaviour
     {
         try
         {
-            GooglePlayGames.PlayGamesPlatform.Instance.LoadScores(
+            PlayGamesPlatform.Instance.LoadScores(
                 AllLeaderboardId,
                 LeaderboardStart.PlayerCentered,
                 1,
@@ -332,7 +332,7 @@ public class MianPageCameraScript : MonoBehaviour
                 {
                     if (isCoinRewarded) HeartUtils.increaseCoin(20);
                     else HeartUtils.increaseHeart(1);
-                    AdLoader.Instance.increaseAdCount(3);
+                    AdLoader.Instance.increaseAdCount(AdLoader.TYPE_MAIN_PAGE);
                     checkAdTimer();
                 }
                 else
@@ -505,7 +505,7 @@ public class MianPageCameraScript : MonoBehaviour
 
     public void checkAdTimer()
     {
-        adLimitRemainingTimeLeft = AdLoader.Instance.canLoadAd(3);
+        adLimitRemainingTimeLeft = AdLoader.Instance.canLoadAd(AdLoader.TYPE_MAIN_PAGE);
         if (adLimitRemainingTimeLeft > 0)
         {
             canLoadAd = false;
