@@ -56,7 +56,7 @@ public class EndDialogScript : MonoBehaviour
     /// <summary>
     /// Score currently shown while counting up; it ends equal to scoreWithReward.
     /// </summary>
-    private int tempScore;
+    private int shownScore;
     private int levelCount;
     /// <summary>
     /// Target of the count-up, set in setRewards; zero or below means no animation and no gift
@@ -106,23 +106,23 @@ public class EndDialogScript : MonoBehaviour
     {
         // Runs only while the shown score differs from a positive target; once they match, the
         // block is skipped on every later frame.
-        if (tempScore != scoreWithReward && scoreWithReward > 0)
+        if (shownScore != scoreWithReward && scoreWithReward > 0)
         {
             var elapsedTime = Time.time - startTime;
             // The rate is scoreWithReward/2 per second, so the count always takes two seconds. For
             // a score of 500, at 1.2 s it shows floor(1.2*500/2) = 300.
-            tempScore = Mathf.FloorToInt(elapsedTime * scoreWithReward / 2f);
+            shownScore = Mathf.FloorToInt(elapsedTime * scoreWithReward / 2f);
             // Clamps the last frame's overshoot and opens the gift panel once the target is
             // reached.
-            if (tempScore >= scoreWithReward)
+            if (shownScore >= scoreWithReward)
             {
-                tempScore = scoreWithReward;
-                levelScore.text = tempScore.ToString();
+                shownScore = scoreWithReward;
+                levelScore.text = shownScore.ToString();
                 giftPanel.SetActive(true);
             }
             else
             {
-                levelScore.text = tempScore.ToString();
+                levelScore.text = shownScore.ToString();
             }
         }
     }
@@ -315,8 +315,8 @@ public class EndDialogScript : MonoBehaviour
             GooglePlayGames.PlayGamesPlatform.Instance.LoadScores(CameraScript.getCurrentLeaderboardId(),
                 LeaderboardStart.PlayerCentered,
                 1,
-                GooglePlayGames.BasicApi.LeaderboardCollection.Public,
-                GooglePlayGames.BasicApi.LeaderboardTimeSpan.AllTime,
+                LeaderboardCollection.Public,
+                LeaderboardTimeSpan.AllTime,
                 data =>
                 {
                     if (data.Valid)
