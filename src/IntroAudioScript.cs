@@ -36,7 +36,7 @@ public class IntroAudioScript : MonoBehaviour
 
 		if(!_audioSource.isPlaying)
 		{
-			var random = UnityEngine.Random.Range (1, 10);
+			var random = Random.Range (1, 10);
 
 			var req = Resources.LoadAsync <AudioClip>("Musics/intro_" + random.ToString ());
 			this.beatList = new List<float>() {
