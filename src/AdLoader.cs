@@ -187,9 +187,7 @@ public class AdLoader : MonoBehaviour
         {
             return;
         }
-        string zone = String.Empty;
-        zone = "YOUR_BANNER_ZONE_ID";
-        Tapsell.requestAd(zone, true, delegate (TapsellAd result) {
+        Tapsell.requestAd("YOUR_BANNER_ZONE_ID", true, delegate (TapsellAd result) {
             bannerAd = result;
         }, delegate (string zoneId) {
         },
