@@ -1,11 +1,11 @@
 using UnityEngine;
 
 public class ScoreCircleScript : MonoBehaviour {
-    public UnityEngine.TextMesh addedScoreText;
+    public TextMesh addedScoreText;
     public CameraScript cameraScript;
     public InGameTotalScoreScript inGameTotalScoreScript;
-    public UnityEngine.GameObject plusText;
-    public UnityEngine.GameObject plusTextForTen;
+    public GameObject plusText;
+    public GameObject plusTextForTen;
 
     void Start() {
     }
