@@ -214,7 +214,7 @@ public class CircleScript : MonoBehaviour
 		
 		void createLocalExploringCircle ()
 		{
-				localExploringCircle = Instantiate (generalExploringCircle) as ExploringCircleScript;
+				localExploringCircle = Instantiate (generalExploringCircle);
 				print ("exploringPos1" + localExploringCirclePosition);
 				localExploringCircle.transform.position = getStartParticlePos ();
 				localExploringCirclePosition = localExploringCircle.transform.position;
@@ -229,7 +229,7 @@ public class CircleScript : MonoBehaviour
 						return;
 				}
 				
-				localProgressCircleScript = Instantiate (generalProgressCircleScript) as ProgressCircleScript;
+				localProgressCircleScript = Instantiate (generalProgressCircleScript);
 				localProgressCircleScript.setPercent ("" + persent);
 		}
 		
@@ -258,24 +258,24 @@ public class CircleScript : MonoBehaviour
 
 		private void createAndReleaseScoreCircle (int score)
 		{
-				GameObject ob = createNewScoreCircle ();
+				GameObject scoreCircle = createNewScoreCircle ();
 				if (lineDuration != 0 && localExploringCircle) {
-						ob.transform.position = localExploringCircle.transform.position;
+						scoreCircle.transform.position = localExploringCircle.transform.position;
 				} else {
-						ob.transform.position = transform.position;
+						scoreCircle.transform.position = transform.position;
 				}
-				ob.transform.localScale = this.transform.localScale;
+				scoreCircle.transform.localScale = this.transform.localScale;
 
-				ScoreCircleScript scoreScript = ob.GetComponent<ScoreCircleScript> ();
+				ScoreCircleScript scoreScript = scoreCircle.GetComponent<ScoreCircleScript> ();
 				scoreScript.setScore (score);
 
 		}
 
 		GameObject createNewScoreCircle ()
 		{
-				GameObject ground = (GameObject)Instantiate (ScoreCircle, new Vector2 (0f, 0), Quaternion.identity);
-				ground.transform.SetParent (ParentForScorScript);
-				return ground;
+				GameObject scoreCircle = Instantiate (ScoreCircle, new Vector2 (0f, 0), Quaternion.identity);
+				scoreCircle.transform.SetParent (ParentForScorScript);
+				return scoreCircle;
 		}
 
 		private void synchColor ()
