@@ -46,23 +46,23 @@ public class BottomButttonScript : MonoBehaviour
         transform.localScale = SizeUtils.getBottomBottonSize ();
         transform.position = new Vector2 ((SizeUtils.getScreenSizeInSpace ().x / 2 - (2 * positionNumberFromRight - 1) * transform.localScale.x / 2 - (positionNumberFromRight - 1) * SizeUtils.getDividerWith ()), transform.localScale.y / 2 - SizeUtils.getScreenSizeInSpace ().y / 2);
 
-        float x = 0;
+        float imageWidth = 0;
         if (CameraScript.dificaulty == 2)
         {
-            x = 106.666664f / 2;
+            imageWidth = 106.666664f / 2;
         }
         else if (CameraScript.dificaulty == 3)
         {
-            x = 128 / 2;
+            imageWidth = 128 / 2;
         }
-        if (x != 0)
+        if (imageWidth != 0)
         {
             RectTransform imageTransform = selectedImage.GetComponent<RectTransform> ();
-            imageTransform.sizeDelta = new Vector2 (x, imageTransform.sizeDelta.y);
+            imageTransform.sizeDelta = new Vector2 (imageWidth, imageTransform.sizeDelta.y);
             imageTransform.transform.position = new Vector2 (transform.position.x, imageTransform.transform.position.y);
 
             RectTransform errorImageTransform = errorImage.GetComponent<RectTransform> ();
-            errorImageTransform.sizeDelta = new Vector2 (x, errorImageTransform.sizeDelta.y);
+            errorImageTransform.sizeDelta = new Vector2 (imageWidth, errorImageTransform.sizeDelta.y);
             errorImageTransform.transform.position = new Vector2 (transform.position.x, errorImageTransform.transform.position.y);
         }
     }
