@@ -284,9 +284,8 @@ public class CameraScript : MonoBehaviour
         if (isShieldBoosterEnabled && shieldRemainingTimeInSecond >= 0) // workaround
         {
             shieldRemainingTimeInSecond -= Time.deltaTime;
-            var t = TimeSpan.FromSeconds(shieldRemainingTimeInSecond);
-            var answer = string.Format("{0:D1}", t.Seconds);
-            shieldBoosterTimer.text = answer;
+            var remaining = TimeSpan.FromSeconds(shieldRemainingTimeInSecond);
+            shieldBoosterTimer.text = string.Format("{0:D1}", remaining.Seconds);
         }
         else if (isShieldBoosterEnabled)
         {
@@ -483,8 +482,7 @@ public class CameraScript : MonoBehaviour
 
         if (time >= lastBase1)
         {
-            var eventDataObj = new ChangeSizeEventData(1.15f);
-            EventManager.TriggerEvent("changeSizeEvent", eventDataObj);
+            EventManager.TriggerEvent("changeSizeEvent", new ChangeSizeEventData(1.15f));
 
             lastBase1Index++;
 
@@ -499,8 +497,7 @@ public class CameraScript : MonoBehaviour
         }
         else if (time >= lastBase2)
         {
-            var eventDataObj = new ChangeSizeEventData(1.4f);
-            EventManager.TriggerEvent("changeSizeEvent", eventDataObj);
+            EventManager.TriggerEvent("changeSizeEvent", new ChangeSizeEventData(1.4f));
 
             lastBase2Index++;
 
@@ -515,8 +512,7 @@ public class CameraScript : MonoBehaviour
         }
         else if (time >= lastBase3)
         {
-            var eventDataObj = new ChangeSizeEventData(2.1f);
-            EventManager.TriggerEvent("changeSizeEvent", eventDataObj);
+            EventManager.TriggerEvent("changeSizeEvent", new ChangeSizeEventData(2.1f));
 
             lastBase3Index++;
 
@@ -606,42 +602,42 @@ public class CameraScript : MonoBehaviour
 
     private GameObject createNewCircle()
     {
-        var obj = Instantiate(circle, new Vector2(0, 0), new Quaternion(0, 0, 0, 0));
+        var newCircle = Instantiate(circle, new Vector2(0, 0), new Quaternion(0, 0, 0, 0));
 
-        var script = obj.GetComponent<CircleScript>();
+        var script = newCircle.GetComponent<CircleScript>();
         script.cameraScript = this;
         script.setCustomSprite();
 
-        return obj;
+        return newCircle;
     }
 
     private GameObject createOrRuseCircle()
     {
         if (deacivePool.Count != 0)
         {
-            var gameObject = deacivePool[0] as GameObject;
+            var pooledCircle = deacivePool[0] as GameObject;
             deacivePool.RemoveAt(0);
 
-            var script = gameObject.GetComponent<CircleScript>();
+            var script = pooledCircle.GetComponent<CircleScript>();
             currentColor.duration = 0;
-            var percent = audioSource.time * 1000 / getCurrentMusicItem().endTime;
+            var progress = audioSource.time * 1000 / getCurrentMusicItem().endTime;
 
-            if (!is20PercentWent && percent >= 0.2)
+            if (!is20PercentWent && progress >= 0.2)
             {
                 is20PercentWent = true;
                 script.percent = 20;
             }
-            else if (!is40PercentWent && percent >= 0.4)
+            else if (!is40PercentWent && progress >= 0.4)
             {
                 is40PercentWent = true;
                 script.percent = 40;
             }
-            else if (!is60PercentWent && percent >= 0.6)
+            else if (!is60PercentWent && progress >= 0.6)
             {
                 is60PercentWent = true;
                 script.percent = 60;
             }
-            else if (!is80PercentWent && percent >= 0.8)
+            else if (!is80PercentWent && progress >= 0.8)
             {
                 is80PercentWent = true;
                 script.percent = 80;
@@ -650,16 +646,16 @@ public class CameraScript : MonoBehaviour
             {
                 script.percent = 0;
             }
-            return gameObject;
+            return pooledCircle;
         }
 
         deacivePool.Add(createNewCircle());
         return createOrRuseCircle();
     }
 
-    public void deactiveCircle(GameObject gameObject)
+    public void deactiveCircle(GameObject circleObject)
     {
-        deacivePool.Add(gameObject);
+        deacivePool.Add(circleObject);
     }
 
     public void createAndReleaseNegetiveScore(int score, Vector2 pos)
@@ -718,9 +714,9 @@ public class CameraScript : MonoBehaviour
         }
     }
 
-    IEnumerator disactiveAfter(float s, GameObject mobject)
+    IEnumerator disactiveAfter(float seconds, GameObject mobject)
     {
-        yield return new WaitForSeconds(s);
+        yield return new WaitForSeconds(seconds);
         mobject.SetActive(false);
     }
 
@@ -1106,21 +1102,20 @@ public class CameraScript : MonoBehaviour
     {
         try
         {
-            var objects = Physics2D.OverlapAreaAll(
+            var colliders = Physics2D.OverlapAreaAll(
                 new Vector2(-SizeUtils.getScreenSizeInSpace().x / 2, SizeUtils.getScreenSizeInSpace().y / 2),
                 new Vector2(SizeUtils.getScreenSizeInSpace().x / 2, -SizeUtils.getScreenSizeInSpace().y / 2)
             );
 
-            foreach (var gameObject in objects)
+            foreach (var col in colliders)
             {
-                if (gameObject.tag == "Circle")
+                if (col.tag == "Circle")
                 {
-                    var script = gameObject.gameObject.GetComponent<CircleScript>();
-                    script.DestroyMe();
+                    col.gameObject.GetComponent<CircleScript>().DestroyMe();
                 }
-                else if (gameObject.tag == "exploringCircle" || gameObject.tag == "ScoreCircle")
+                else if (col.tag == "exploringCircle" || col.tag == "ScoreCircle")
                 {
-                    Destroy(gameObject.gameObject);
+                    Destroy(col.gameObject);
                 }
             }
         }
@@ -1403,21 +1398,21 @@ public class CameraScript : MonoBehaviour
 
     private float getRandXPos(int time)
     {
-        float circleTime;
+        float circleX;
 
         if (time - lastCircleTime > continusCircleLimitTime)
         {
-            circleTime = randomLevels[UnityEngine.Random.Range(0, randomLevels.Length)];
+            circleX = randomLevels[UnityEngine.Random.Range(0, randomLevels.Length)];
         }
         else
         {
-            circleTime = getNextNotRepeatedRand(lastCircleXPosition);
+            circleX = getNextNotRepeatedRand(lastCircleXPosition);
         }
 
         lastCircleTime = time;
-        lastCircleXPosition = circleTime;
+        lastCircleXPosition = circleX;
 
-        return circleTime;
+        return circleX;
     }
 
     private float getNextNotRepeatedRand(float firstRand)
