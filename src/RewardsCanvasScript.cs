@@ -2,12 +2,12 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public class RewardsCanvasScript : MonoBehaviour {
-    public UnityEngine.UI.Image centerCrown;
-    public UnityEngine.Sprite centerCup;
-    public UnityEngine.Sprite centerDiamond;
-    public UnityEngine.UI.Image crownBg;
-    public UnityEngine.Sprite CupBg;
-    public UnityEngine.Sprite DiamondBg;
+    public Image centerCrown;
+    public Sprite centerCup;
+    public Sprite centerDiamond;
+    public Image crownBg;
+    public Sprite CupBg;
+    public Sprite DiamondBg;
     private bool is1CrownPassed = false;
     private bool is1CupPassed = false;
     private bool is1SceltonePassed = false;
@@ -21,19 +21,19 @@ public class RewardsCanvasScript : MonoBehaviour {
     private bool is3SceltonePassed = false;
     private bool is3StarPassed = false;
     private bool isNativeAddLoaded = false;
-    public UnityEngine.UI.Image leftCrown;
-    public UnityEngine.Sprite leftCup;
-    public UnityEngine.Sprite leftDiamond;
-    public UnityEngine.UI.Image level1Star1;
-    public UnityEngine.UI.Image level2Star1;
-    public UnityEngine.UI.Image level2Star2;
-    public UnityEngine.UI.Image level3Star1;
-    public UnityEngine.UI.Image level3Star2;
-    public UnityEngine.UI.Image level3Star3;
-    public UnityEngine.Animator rewardsAnimator;
-    public UnityEngine.UI.Image rightCrown;
-    public UnityEngine.Sprite rightCup;
-    public UnityEngine.Sprite rightDiamond;
+    public Image leftCrown;
+    public Sprite leftCup;
+    public Sprite leftDiamond;
+    public Image level1Star1;
+    public Image level2Star1;
+    public Image level2Star2;
+    public Image level3Star1;
+    public Image level3Star2;
+    public Image level3Star3;
+    public Animator rewardsAnimator;
+    public Image rightCrown;
+    public Sprite rightCup;
+    public Sprite rightDiamond;
     private readonly int start1StarsAnim = Animator.StringToHash("start1StarsAnim");
     private readonly int start2StarsAnim = Animator.StringToHash("start2StarsAnim");
     private readonly int start3CrownsAnim = Animator.StringToHash("start3CrownsAnim");
@@ -45,13 +45,13 @@ public class RewardsCanvasScript : MonoBehaviour {
 
     void Update() {
         if (cameraScript.audioSource != null && cameraScript.audioSource.clip != null) {
-            float num = (cameraScript.audioSource.time * 1000f) / CameraScript.getCurrentMusicItem().endTime;
+            float progress = (cameraScript.audioSource.time * 1000f) / CameraScript.getCurrentMusicItem().endTime;
             if (CameraScript.dificaulty == 1) {
-                if ((!this.is1StarPassed) && (num >= 0.3)) {
+                if ((!this.is1StarPassed) && (progress >= 0.3)) {
                     this.is1StarPassed = true;
                     this.changeColorEvent(ColorUtils.getCurrentGameColor());
                     rewardsAnimator.SetTrigger(start1StarsAnim);
-                } else if ((!this.is2StarPassed) && (num >= 0.6)) {
+                } else if ((!this.is2StarPassed) && (progress >= 0.6)) {
                     this.is2StarPassed = true;
                     this.changeColorEvent(ColorUtils.getCurrentGameColor());
                     rewardsAnimator.SetTrigger(start2StarsAnim);
