@@ -94,14 +94,14 @@ public class ConfigData
 		{
 				try {
 				
-						ConfigData ccc = (ConfigData)JsonUtility.FromJson<ConfigData> (configData);
+						ConfigData config = JsonUtility.FromJson<ConfigData> (configData);
 						
-						if (configData != null && ccc.heart60Price != 0) {
+						if (configData != null && config.heart60Price != 0) {
 								CryptoPrefs.SetString ("configDATA", configData);
 								isLoaded = true;
 								if (onLoadDialog != null) {
 
-										onLoadDialog (ccc.dialog);
+										onLoadDialog (config.dialog);
 								}
 
 						}
@@ -118,8 +118,7 @@ public class ConfigData
 								
 								return new ConfigData ();
 						}
-						ConfigData ccc = (ConfigData)JsonUtility.FromJson<ConfigData> (configDataString);
-						return ccc;
+						return JsonUtility.FromJson<ConfigData> (configDataString);
 				} catch (Exception e) {
 
 						return new ConfigData ();
