@@ -42,12 +42,12 @@ public static class HeartUtils
 		updateCountTexts ();
 
 		try {
-			Parameter[] LoginParameters = {
+			Parameter[] parameters = {
 				new Parameter (FirebaseAnalytics.ParameterVirtualCurrencyName, Heart),
 				new Parameter (FirebaseAnalytics.ParameterValue, count),
 			};
 
-			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventEarnVirtualCurrency, LoginParameters);
+			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventEarnVirtualCurrency, parameters);
 
 		} catch (Exception e) {
 			Console.WriteLine (e);
@@ -72,13 +72,13 @@ public static class HeartUtils
 		updateCountTexts ();
 
 		try {
-			Parameter[] LoginParameters = {
+			Parameter[] parameters = {
 				new Parameter (FirebaseAnalytics.ParameterVirtualCurrencyName, Heart),
 				new Parameter (FirebaseAnalytics.ParameterValue, 1),
 				new Parameter (FirebaseAnalytics.ParameterItemName, "playMusic"),
 			};
 
-			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventSpendVirtualCurrency, LoginParameters);
+			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventSpendVirtualCurrency, parameters);
 
 		} catch (Exception e) {
 			Console.WriteLine (e);
@@ -103,12 +103,12 @@ public static class HeartUtils
 		// if potEvent is false, don't submit event.
 		if (potEvent) {
 			try {
-				Parameter[] LoginParameters = {
+				Parameter[] parameters = {
 					new Parameter (FirebaseAnalytics.ParameterVirtualCurrencyName, Coin),
 					new Parameter (FirebaseAnalytics.ParameterValue, count),
 				};
 
-				FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventEarnVirtualCurrency, LoginParameters);
+				FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventEarnVirtualCurrency, parameters);
 				FirebaseHelper.getInstance ().LogEvent ("currency_coin", "earn", count);
 			} catch (Exception e) {
 				Console.WriteLine (e);
@@ -144,12 +144,12 @@ public static class HeartUtils
 		updateCountTexts ();
 
 		try {
-			Parameter[] LoginParameters = {
+			Parameter[] parameters = {
 				new Parameter (FirebaseAnalytics.ParameterVirtualCurrencyName, FastBooster),
 				new Parameter (FirebaseAnalytics.ParameterValue, count),
 			};
 
-			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventEarnVirtualCurrency, LoginParameters);
+			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventEarnVirtualCurrency, parameters);
 
 		} catch (Exception e) {
 			Console.WriteLine (e);
@@ -166,13 +166,13 @@ public static class HeartUtils
 		updateCountTexts ();
 
 		try {
-			Parameter[] LoginParameters = {
+			Parameter[] parameters = {
 				new Parameter (FirebaseAnalytics.ParameterVirtualCurrencyName, FastBooster),
 				new Parameter (FirebaseAnalytics.ParameterValue, 1),
 				new Parameter (FirebaseAnalytics.ParameterItemName, "UseBooster"),
 			};
 
-			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventSpendVirtualCurrency, LoginParameters);
+			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventSpendVirtualCurrency, parameters);
 
 		} catch (Exception e) {
 			Console.WriteLine (e);
@@ -190,12 +190,12 @@ public static class HeartUtils
 		updateCountTexts ();
 
 		try {
-			Parameter[] LoginParameters = {
+			Parameter[] parameters = {
 				new Parameter (FirebaseAnalytics.ParameterVirtualCurrencyName, ShieldBooster),
 				new Parameter (FirebaseAnalytics.ParameterValue, count),
 			};
 
-			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventEarnVirtualCurrency, LoginParameters);
+			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventEarnVirtualCurrency, parameters);
 
 		} catch (Exception e) {
 			Console.WriteLine (e);
@@ -212,13 +212,13 @@ public static class HeartUtils
 		updateCountTexts ();
 
 		try {
-			Parameter[] LoginParameters = {
+			Parameter[] parameters = {
 				new Parameter (FirebaseAnalytics.ParameterVirtualCurrencyName, ShieldBooster),
 				new Parameter (FirebaseAnalytics.ParameterValue, 1),
 				new Parameter (FirebaseAnalytics.ParameterItemName, "UseBooster"),
 			};
 
-			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventSpendVirtualCurrency, LoginParameters);
+			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventSpendVirtualCurrency, parameters);
 
 		} catch (Exception e) {
 			Console.WriteLine (e);
@@ -236,12 +236,12 @@ public static class HeartUtils
 		updateCountTexts ();
 
 		try {
-			Parameter[] LoginParameters = {
+			Parameter[] parameters = {
 				new Parameter (FirebaseAnalytics.ParameterVirtualCurrencyName, ErrorBooster),
 				new Parameter (FirebaseAnalytics.ParameterValue, count),
 			};
 
-			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventEarnVirtualCurrency, LoginParameters);
+			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventEarnVirtualCurrency, parameters);
 
 		} catch (Exception e) {
 			Console.WriteLine (e);
@@ -258,13 +258,13 @@ public static class HeartUtils
 		updateCountTexts ();
 
 		try {
-			Parameter[] LoginParameters = {
+			Parameter[] parameters = {
 				new Parameter (FirebaseAnalytics.ParameterVirtualCurrencyName, ErrorBooster),
 				new Parameter (FirebaseAnalytics.ParameterValue, 1),
 				new Parameter (FirebaseAnalytics.ParameterItemName, "UseBooster"),
 			};
 
-			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventSpendVirtualCurrency, LoginParameters);
+			FirebaseHelper.getInstance ().LogEvent (FirebaseAnalytics.EventSpendVirtualCurrency, parameters);
 
 		} catch (Exception e) {
 			Console.WriteLine (e);
