@@ -116,9 +116,9 @@ public static class HeartUtils
 		}
 	}
 
-	public static void decreaseCoin (int num)
+	public static void decreaseCoin (int count)
 	{
-		var post = getCoinCount () - num;
+		var post = getCoinCount () - count;
 
 		if (post < 0)
 			post = 0;
