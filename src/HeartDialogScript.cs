@@ -80,8 +80,7 @@ public class HeartDialogScript : MonoBehaviour {
             heartTimerPanel.SetActive(true);
             timeLeft -= Time.deltaTime;
             TimeSpan time = TimeSpan.FromSeconds(timeLeft);
-            string str = string.Format("{0:D2}:{1:D2}", time.Minutes, time.Seconds); 
-            heartTimer.text = str;
+            heartTimer.text = string.Format("{0:D2}:{1:D2}", time.Minutes, time.Seconds); 
         } else {
             heartTimerPanel.gameObject.SetActive(false);
             if (hasActiveTimer()) {
@@ -105,8 +104,7 @@ public class HeartDialogScript : MonoBehaviour {
 
     private float getRemainingTimeInSec() {
         try {
-            long temp = Convert.ToInt64(CryptoPrefs.GetString(PREF_START_TIME, string.Empty));
-            DateTime startTime = DateTime.FromBinary(temp);
+            DateTime startTime = DateTime.FromBinary(Convert.ToInt64(CryptoPrefs.GetString(PREF_START_TIME, string.Empty)));
             DateTime endTime = DateTime.Now; 
             TimeSpan span = endTime - startTime;
             return 3600-(float)span.TotalSeconds;
