@@ -128,7 +128,7 @@ public class StoreCoinPanel : StorePanelInterface
 
         adCoinItem.showLoading();
 
-        TapsellSDK.Tapsell.requestAd("YOUR_COIN_ZONE_ID", false,
+        Tapsell.requestAd("YOUR_COIN_ZONE_ID", false,
             (TapsellAd result) =>
             {
                 adCoinItem.showPrimary();

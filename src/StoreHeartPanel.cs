@@ -124,7 +124,7 @@ public class StoreHeartPanel : StorePanelInterface
 
         adHeartItem.showLoading();
 
-        TapsellSDK.Tapsell.requestAd("YOUR_HEART_ZONE_ID", false,
+        Tapsell.requestAd("YOUR_HEART_ZONE_ID", false,
             (TapsellAd result) =>
             {
                 adHeartItem.showPrimary();
