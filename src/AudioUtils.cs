@@ -12,12 +12,12 @@ public class AudioUtils
 				if (!audioSource.isPlaying) {
 						yield break;
 				}
-				float t = 1f;
-				float stepVolum = t / 30;
+				float volume = 1f;
+				float stepVolum = volume / 30;
 				float stepTime = .5f / 15; 
-				while (t > 0) {
-						t -= stepVolum;
-						audioSource.volume = t;
+				while (volume > 0) {
+						volume -= stepVolum;
+						audioSource.volume = volume;
 						yield return new WaitForSeconds (stepTime);
 				}
 				audioSource.Stop ();
@@ -28,12 +28,12 @@ public class AudioUtils
 				if (!audioSource.isPlaying) {
 						yield break;
 				}
-				float t = 1f;
-				float stepVolum = t / 30;
+				float volume = 1f;
+				float stepVolum = volume / 30;
 				float stepTime = .5f / 15; 
-				while (t > 0.01) {
-						t -= stepVolum;
-						audioSource.volume = t;
+				while (volume > 0.01) {
+						volume -= stepVolum;
+						audioSource.volume = volume;
 						yield return new WaitForSeconds (stepTime);
 				}
 		}
