@@ -116,7 +116,7 @@ public class StoreCoinPanel : StorePanelInterface
                 if (result.completed)
                 {
                     coinsPurchesFinishSucsesfully(COINS_20);
-                    AdLoader.Instance.increaseAdCount(1);
+                    AdLoader.Instance.increaseAdCount(AdLoader.TYPE_COIN);
                     checkAdTimer();
                 }
                 else
@@ -210,7 +210,7 @@ public class StoreCoinPanel : StorePanelInterface
 
     public void checkAdTimer()
     {
-        adLimitRemainingTimeLeft = AdLoader.Instance.canLoadAd(1);
+        adLimitRemainingTimeLeft = AdLoader.Instance.canLoadAd(AdLoader.TYPE_COIN);
         if (adLimitRemainingTimeLeft > 0)
         {
             canLoadAd = false;

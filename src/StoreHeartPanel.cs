@@ -112,7 +112,7 @@ public class StoreHeartPanel : StorePanelInterface
                 {
                     HeartUtils.increaseHeart(1);
                     heartDialogScript.showMessage(1 + " قلب اضافه شد");
-                    AdLoader.Instance.increaseAdCount(2);
+                    AdLoader.Instance.increaseAdCount(AdLoader.TYPE_HEART);
                     checkAdTimer();
                 }
                 else
@@ -164,7 +164,7 @@ public class StoreHeartPanel : StorePanelInterface
 
     private void checkAdTimer()
     {
-        adLimitRemainingTimeLeft = AdLoader.Instance.canLoadAd(2);
+        adLimitRemainingTimeLeft = AdLoader.Instance.canLoadAd(AdLoader.TYPE_HEART);
         if(adLimitRemainingTimeLeft > 0)
         {
             canLoadAd = false;
