@@ -110,8 +110,8 @@ public class StoreHeartPanel : StorePanelInterface
             {
                 if (result.completed)
                 {
-                    HeartUtils.increaseHeart(1);
-                    heartDialogScript.showMessage(1 + " قلب اضافه شد");
+                    HeartUtils.increaseHeart(AD_COUNT);
+                    heartDialogScript.showMessage(AD_COUNT + " قلب اضافه شد");
                     AdLoader.Instance.increaseAdCount(AdLoader.TYPE_HEART);
                     checkAdTimer();
                 }
