@@ -10,15 +10,15 @@ public class RewardsCanvasScript : MonoBehaviour {
     public Sprite DiamondBg;
     private bool is1CrownPassed = false;
     private bool is1CupPassed = false;
-    private bool is1SceltonePassed = false;
+    private bool is1DiamondPassed = false;
     private bool is1StarPassed = false;
     private bool is2CrownPassed = false;
     private bool is2CupPassed = false;
-    private bool is2SceltonePassed = false;
+    private bool is2DiamondPassed = false;
     private bool is2StarPassed = false;
     private bool is3CrownPassed = false;
     private bool is3CupPassed = false;
-    private bool is3SceltonePassed = false;
+    private bool is3DiamondPassed = false;
     private bool is3StarPassed = false;
     private bool isNativeAddLoaded = false;
     public Image leftCrown;
@@ -120,22 +120,22 @@ public class RewardsCanvasScript : MonoBehaviour {
             this.centerCrown.sprite = this.centerDiamond;
             this.leftCrown.sprite = this.leftDiamond;
             this.rightCrown.sprite = this.rightDiamond;
-            if ((!this.is1SceltonePassed) && (oldStep == 1)) {
-                this.is1SceltonePassed = true;
+            if ((!this.is1DiamondPassed) && (oldStep == 1)) {
+                this.is1DiamondPassed = true;
                 this.changeColorEvent(ColorUtils.getCurrentGameColor());
                 this.centerCrown.gameObject.SetActive(true);
                 this.leftCrown.gameObject.SetActive(false);
                 this.rightCrown.gameObject.SetActive(false);
                 rewardsAnimator.SetTrigger(start3CrownsAnim);
-            } else if ((!this.is2SceltonePassed) && (oldStep == 2)) {
-                this.is2SceltonePassed = true;
+            } else if ((!this.is2DiamondPassed) && (oldStep == 2)) {
+                this.is2DiamondPassed = true;
                 this.changeColorEvent(ColorUtils.getCurrentGameColor());
                 this.centerCrown.gameObject.SetActive(true);
                 this.leftCrown.gameObject.SetActive(true);
                 this.rightCrown.gameObject.SetActive(false);
                 rewardsAnimator.SetTrigger(start3CrownsAnim);
-            } else if ((!this.is3SceltonePassed) && (oldStep == 3)) {
-                this.is3SceltonePassed = true;
+            } else if ((!this.is3DiamondPassed) && (oldStep == 3)) {
+                this.is3DiamondPassed = true;
                 this.changeColorEvent(ColorUtils.getCurrentGameColor());
                 this.centerCrown.gameObject.SetActive(true);
                 this.leftCrown.gameObject.SetActive(true);
@@ -146,13 +146,13 @@ public class RewardsCanvasScript : MonoBehaviour {
     }
 
     public int getLevelCount() {
-        if (this.is3SceltonePassed) {
+        if (this.is3DiamondPassed) {
             return 12;
         }
-        if (this.is2SceltonePassed) {
+        if (this.is2DiamondPassed) {
             return 11;
         }
-        if (this.is1SceltonePassed) {
+        if (this.is1DiamondPassed) {
             return 10;
         }
         if (this.is3CupPassed) {
